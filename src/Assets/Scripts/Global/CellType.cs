@@ -1,0 +1,11 @@
+public enum CellType
+{
+    None = 0,
+    DefaultBorder,
+    SpecialBorder,
+    Normal,
+    Capacitor,
+    Resistor,
+    GroundMass,
+    Star
+}
