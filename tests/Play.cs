@@ -20,6 +20,15 @@ internal static class Play
         return GameEngine.Instance;
     }
 
+    // A party started: its map generated and the prog-jet spawned.
+    public static GameEngine StartParty(int Seed = 1)
+    {
+        GameEngine Engine = LoadScene(Seed);
+        Engine.StartGameParty();
+        Assert.True(Until(() => Jet != null, 100));
+        return Engine;
+    }
+
     // Steps frames until Condition holds; false when it does not within MaximumFrames.
     public static bool Until(Func<bool> Condition, int MaximumFrames)
     {
@@ -33,5 +42,26 @@ internal static class Play
     public static void Frames(int Count)
     {
         Until(() => false, Count);
+    }
+
+    public static ProgJetController Jet
+    {
+        get { return GameObject.FindWithTag("Player")?.GetComponent<ProgJetController>(); }
+    }
+
+    public static MapController Map
+    {
+        get { return UnityEngine.Object.FindObjectsOfType<MapController>().FirstOrDefault(); }
+    }
+
+    // The turn indicator stands on the centre of the jet's cell.
+    public static CellPosition JetCell
+    {
+        get
+        {
+            MapController.MapCell Cell;
+            Assert.True(Map.IsOverCell(Jet.TurnIndicatorNode.position, out Cell));
+            return Cell.Position;
+        }
     }
 }
