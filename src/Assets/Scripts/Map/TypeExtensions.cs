@@ -7,7 +7,7 @@ public static class __TypeExtentions__
 {
     public static bool Exists<T>(this IEnumerable<T> This)
     {
-        return This.FirstOrDefault().Equals(default(T));
+        return This.Any();
     }
 
     public static bool Exists<T>(this IEnumerable<T> This, Func<T, bool> Predicate)
