@@ -69,9 +69,9 @@ public static class MainScene
     {
         var Jet = Add<ProgJetController>("Prog-Jet", Prefabs);
         Jet.Setup = Asset<ProgJetSetup>(Setup => { Setup.MinimumForwarSpeed = 4f; Setup.ForwardSpeedBoostMultiplier = 2f; Setup.RemovedLightWallPerSecond = 2; });
-        Jet.ForwardTrailPrefab = Trail("Forward Trail", Prefabs);
-        Jet.TurnRightTrailPrefab = Trail("Turn Right Trail", Prefabs);
-        Jet.TurnLeftTrailPrefab = Trail("Turn Left Trail", Prefabs);
+        Jet.ForwardTrailPrefab = Trail("Forward Trail", "Straight", Prefabs);
+        Jet.TurnRightTrailPrefab = Trail("Turn Right Trail", "Right Curve", Prefabs);
+        Jet.TurnLeftTrailPrefab = Trail("Turn Left Trail", "Left Curve", Prefabs);
         Jet.AnimatedTrail = Node("Animated Trail", Jet.transform);
         Jet.MinimumAnimatedTrailScaleZ = 0.1f;
         Jet.MaximumAnimatedTrailScaleZ = 1f;
@@ -88,9 +88,11 @@ public static class MainScene
         return Jet;
     }
 
-    private static GameObject Trail(string Name, Transform Prefabs)
+    // Its shape is a blank placeholder named after it.
+    private static GameObject Trail(string Name, string Shape, Transform Prefabs)
     {
         var Trail = Node(Name, Prefabs);
+        Node(Shape, Trail);
         Node("Starting Point", Trail).gameObject.SetActive(false);
         return Trail.gameObject;
     }

@@ -172,7 +172,7 @@ public class ProgJetController : MonoBehaviour
                 }
             }
             m_LightWallNodes.Add(newTrail.transform);
-            m_LightWallPositions.Add(new CellPosition(cellDestinationZ, cellDestinationX));
+            m_LightWallPositions.Add(new CellPosition(m_CellIndexZ, m_CellIndexX));
             if (OnCellExiting != null)
             {
                 OnCellExiting(cellDestinationZ, cellDestinationX);
