@@ -18,6 +18,19 @@ public class PlayerTests
         return float.Parse(Text.Replace(" ", "").Replace("cycles", ""));
     }
 
+    // Steps frames until the game-over panel shows; the score and time texts of the frame before.
+    private static string[] UntilGameOver(GameEngine Engine, bool Steer)
+    {
+        string[] Texts = null;
+        Assert.True(Play.Until(() =>
+        {
+            bool Over = Engine.GameOverPanelUI.gameObject.activeSelf;
+            Texts = Over ? Texts : new[] { Engine.ScoreUI.text, Engine.TimeUI.text };
+            return Over;
+        }, 1000, Steer));
+        return Texts;
+    }
+
     private static bool NextCellEntered(CellPosition From)
     {
         return Play.Until(() => !Play.JetCell.Equals(From), 30);
@@ -102,5 +115,85 @@ public class PlayerTests
         Play.PressKey(2);
         Assert.Equal(GaugeController.ActionIconState.Activated, Gauges[1].ActionState);
         Assert.True(Play.Until(() => Entered.Count == 5 && Gauges[1].ActionState != GaugeController.ActionIconState.Activated, 3000, true));
+    }
+
+    [Fact]
+    public void SteeringIntoTheBorderDestroysTheJetAndStopsEverything()
+    {
+        GameEngine Engine = Play.StartParty();
+        string[] Texts = UntilGameOver(Engine, false);
+        Orientation Heading = Play.JetHeading;
+        CellPosition Cell = Play.JetCell;
+        Assert.Equal(CellType.DefaultBorder, Play.Map.GetCellType(Heading.GetDestinationZ(Cell.iz), Heading.GetDestinationX(Cell.ix)));
+        Assert.Equal("You have been destroyed !", Engine.GameOverMessageUI.text);
+        Assert.Equal(Texts, new[] { Engine.GameOverScoreUI.text, Engine.GameOverTimeUI.text });
+
+        Func<Vector3[]> Positions = () => UnityEngine.Object.FindObjectsOfType<GuardianController>().Select(Guardian => Guardian.transform.position).Append(Play.Jet.transform.position).ToArray();
+        Vector3[] Before = Positions();
+        Play.Frames(100);
+        Assert.Equal(Before, Positions());
+    }
+
+    [Fact]
+    public void TheCapacitorBoostsTheJetWhileActivatedAndAnInactiveGaugeIgnoresItsKey()
+    {
+        GameEngine Engine = Play.StartParty();
+        ProgJetController Jet = Play.Jet;
+        GaugeController Capacitor = Engine.ActionContainer.GetChild(0).GetComponent<GaugeController>();
+        Play.PressKey(1);
+        Play.Frames(10);
+        Assert.Equal(GaugeController.ActionIconState.Inactive, Capacitor.ActionState);
+        Assert.Equal(4f, Jet.CurrentForwardSpeed);
+
+        Play.ReadyGauge(1, 1f);
+        Play.PressKey(1);
+        Assert.Equal(GaugeController.ActionIconState.Activated, Capacitor.ActionState);
+        Assert.True(Play.Until(() => Jet.CurrentForwardSpeed == 8f, 60, true));
+        Play.PressKey(1);
+        Assert.Equal(GaugeController.ActionIconState.Available, Capacitor.ActionState);
+        Assert.True(Play.Until(() => Jet.CurrentForwardSpeed == 4f, 60, true));
+        Assert.True(Capacitor.CurrentLevel < 1f);
+    }
+
+    [Fact]
+    public void GroundMassRemovesTheLightWallFromItsTailButNeverTheLastOne()
+    {
+        GameEngine Engine = Play.StartParty();
+        ProgJetController Jet = Play.Jet;
+        GaugeController GroundMass = Play.ReadyGauge(3, 1f);
+        Play.PressKey(3);
+        CellPosition[] Walls = null;
+        Assert.True(Play.Until(() =>
+        {
+            bool Stopped = GroundMass.ActionState != GaugeController.ActionIconState.Activated;
+            Walls = Stopped ? Walls : Jet.LightWallPositions.ToArray();
+            return Stopped;
+        }, 100, true));
+
+        // Nothing left to remove: the action stopped, its gauge still ready
+        Assert.Equal(GaugeController.ActionIconState.Available, GroundMass.ActionState);
+        Assert.True(GroundMass.CurrentLevel < 1f);
+        CellPosition Last = Assert.Single(Jet.LightWallPositions);
+        Transform LastWall = Assert.Single(Jet.LightWallNodes);
+        Assert.Equal(Play.Map.GetCellPosition(Last.iz, Last.ix), LastWall.position);
+        Assert.True(LastWall.Find("Starting Point").gameObject.activeSelf);
+        Assert.False(Play.Map.CellIsFree(Last.iz, Last.ix));
+        Assert.True(Walls.Length > 1);
+        Assert.All(Walls.Where(Cell => !Cell.Equals(Last)), Cell => Assert.True(Play.Map.CellIsFree(Cell.iz, Cell.ix)));
+    }
+
+    [Fact]
+    public void UsingUpTheStarLeavesTheAreaWithTheScoreTimesTheMapRatio()
+    {
+        GameEngine Engine = Play.StartParty();
+        for (int ix = 1; ix <= 4; ix++)
+        {
+            Play.Map.DestroyCellGround(1, ix);
+        }
+        Play.ReadyGauge(4, 0.5f);
+        Play.PressKey(4);
+        string[] Texts = UntilGameOver(Engine, true);
+        Assert.Equal("You have safety left the area", Engine.GameOverMessageUI.text);
+        Assert.Equal(Number(Texts[0]) * 384f / 380f, Number(Engine.GameOverScoreUI.text), 2f);
     }
 }
