@@ -101,7 +101,7 @@ public class GuardianController : MonoBehaviour
         Bounds MapBounds = new Bounds();
         {
             var Width = m_OwningMap.MapSetup.Width * m_OwningMap.MapCellSet.Size;
-            var Height = m_OwningMap.MapSetup.Width * m_OwningMap.MapCellSet.Size;
+            var Height = m_OwningMap.MapSetup.Height * m_OwningMap.MapCellSet.Size;
             MapBounds.SetMinMax(new Vector3(m_OwningMap.transform.position.x - 0.5f * Width, 0.0f, m_OwningMap.transform.position.z - 0.5f * Height),
             new Vector3(m_OwningMap.transform.position.x + 0.5f * Width, m_OwningMap.MapCellSet.BorderFlySafeHeight, m_OwningMap.transform.position.z + 0.5f * Height));
         }
