@@ -103,7 +103,6 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 A, Vector3 B) { return new Vector3(A.x + B.x, A.y + B.y, A.z + B.z); }
         public static Vector3 operator -(Vector3 A, Vector3 B) { return new Vector3(A.x - B.x, A.y - B.y, A.z - B.z); }
-        public static Vector3 operator -(Vector3 A) { return new Vector3(-A.x, -A.y, -A.z); }
         public static Vector3 operator *(Vector3 A, float F) { return new Vector3(A.x * F, A.y * F, A.z * F); }
         public static Vector3 operator *(float F, Vector3 A) { return A * F; }
         public static Vector3 operator /(Vector3 A, float F) { return new Vector3(A.x / F, A.y / F, A.z / F); }
