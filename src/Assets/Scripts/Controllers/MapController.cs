@@ -62,14 +62,7 @@ public class MapController : MonoBehaviour
 
     public bool CellIsFree(int iz, int ix)
     {
-        switch (GetCellType(iz, ix))
-        {
-            case CellType.None:
-            case CellType.DefaultBorder:
-            case CellType.SpecialBorder:
-            return false;
-        }
-        return m_Cells[iz, ix].LightWall == null;
+        return IsGroundCell(iz, ix) && m_Cells[iz, ix].LightWall == null;
     }
 
     public void UpdateLightWallOnCell(int iz, int ix, Transform LightWall)
@@ -82,14 +75,7 @@ public class MapController : MonoBehaviour
 
     public void DestroyCellGround(int iz, int ix)
     {
-        switch (GetCellType(iz, ix))
-        {
-            case CellType.None:
-            case CellType.DefaultBorder:
-            case CellType.SpecialBorder:
-            return;
-        }
-        if (m_Cells[iz, ix].Ground != null)
+        if (IsGroundCell(iz, ix) && m_Cells[iz, ix].Ground != null)
         {
             Destroy(m_Cells[iz, ix].Ground);
             m_Cells[iz, ix].Ground = null;
@@ -105,9 +91,13 @@ public class MapController : MonoBehaviour
         {
             for (int ix = 0; ix < m_Cells.GetLength(1); ++ix)
             {
+                if (!CellIsFree(iz, ix))
+                {
+                    continue;
+                }
                 for (var O = Orientation.North; O <= Orientation.West; ++O)
                 {
-                    if (CellIsFree(iz, ix) && CellIsFree(O.GetDestinationZ(iz), O.GetDestinationX(ix)))
+                    if (CellIsFree(O.GetDestinationZ(iz), O.GetDestinationX(ix)))
                     {
                         Candidates.Add(new KeyValuePair<CellPosition, Orientation>(new CellPosition(iz, ix), O));
                     }
@@ -127,6 +117,19 @@ public class MapController : MonoBehaviour
     private bool IsOnGrid(int iz, int ix)
     {
         return m_Cells != null && iz >= 0 && iz < m_Cells.GetLength(0) && ix >= 0 && ix < m_Cells.GetLength(1);
+    }
+
+    // On the grid, neither a hole nor a border
+    private bool IsGroundCell(int iz, int ix)
+    {
+        switch (GetCellType(iz, ix))
+        {
+            case CellType.None:
+            case CellType.DefaultBorder:
+            case CellType.SpecialBorder:
+            return false;
+        }
+        return true;
     }
 
     private IEnumerator MapGeneration_Coroutine()
