@@ -193,7 +193,7 @@ public static class MainScene
         return Result.transform;
     }
 
-    private static T Add<T>(string Name, Transform Parent) where T : Component
+    private static T Add<T>(string Name, Transform Parent) where T : Component, new()
     {
         return Node(Name, Parent).gameObject.AddComponent<T>();
     }

@@ -74,16 +74,12 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_Destroyed;
 
-        // A RectTransform among Components becomes the object's transform.
+        // Only a RectTransform is taken from Components: it becomes the object's transform.
         public GameObject(string name, params Type[] Components) : this()
         {
             this.name = name;
             transform = Array.IndexOf(Components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
             Attach(transform);
-            foreach (Type ComponentType in Components.Where(T => T != typeof(RectTransform)))
-            {
-                AddComponent(ComponentType);
-            }
         }
 
         private GameObject()
@@ -108,14 +104,9 @@ namespace UnityEngine
             AwakeHierarchy();
         }
 
-        public T AddComponent<T>() where T : Component
+        public T AddComponent<T>() where T : Component, new()
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type ComponentType)
-        {
-            var Result = (Component)Activator.CreateInstance(ComponentType);
+            var Result = new T();
             Attach(Result);
             AwakeHierarchy();
             return Result;
