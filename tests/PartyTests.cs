@@ -12,6 +12,13 @@ public class PartyTests
     public void StartingAPartyMakesTheGaugesTheMapTheJetAndTheGuardiansAndRunsIt()
     {
         GameEngine Engine = Play.LoadScene();
+
+        // A map that cannot be generated brings the menu back; the next party runs once
+        MapSetup Setup = Engine.MapPrefab.MapSetup;
+        Engine.MapPrefab.MapSetup = null;
+        Engine.StartGameParty();
+        Assert.True(Engine.MenuPanelUI.gameObject.activeSelf);
+        Play.Map.MapSetup = Setup;
         Engine.StartGameParty();
         Assert.False(Engine.MenuPanelUI.gameObject.activeSelf);
         Assert.True(Play.Until(() => Engine.GamePanelUI.gameObject.activeSelf, 100));

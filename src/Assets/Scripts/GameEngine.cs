@@ -175,10 +175,9 @@ public class GameEngine : MonoBehaviour
 
     private void OnMapGenerationDone(bool Result)
     {
+        m_CurrentMap.OnMapGenerationDone -= OnMapGenerationDone;
         if (Result)
         {
-            m_CurrentMap.OnMapGenerationDone -= OnMapGenerationDone;
-
             // Search spawn position for Player Prog-Jet :
             m_CurrentMap.SearchSpawnPosition((bool Success, int iz, int ix, Orientation Orientation) =>
                 {
