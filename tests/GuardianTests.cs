@@ -19,13 +19,16 @@ public class GuardianTests
     [Fact]
     public void GuardiansFlyInScanAndWanderOverTheInnerCellsAndStopMovingOnACollisionRisk()
     {
-        // They see no light wall: after scanning they wander, till the jet is destroyed
+        // They spawn around a map away from the world's origin and see no light wall: after scanning
+        // they wander, till the jet is destroyed
         GameEngine Engine = Play.LoadScene(4);
         Engine.GuardianPrefab.Setup.LightWallDetectionRadius = 0f;
+        Engine.WorldNode.position = new Vector3(100f, 0f, 50f);
         Engine.StartGameParty();
         Assert.True(Play.Until(() => Play.Jet != null, 100));
         GuardianController[] Guardians = Object.FindObjectsOfType<GuardianController>();
         Assert.All(Guardians, Guardian => Assert.False(OverInnerCell(Guardian.transform.position)));
+        Assert.All(Guardians, Guardian => Assert.InRange((Flat(Guardian.transform.position) - Flat(Play.Map.transform.position)).magnitude, 24f, 1.6f * 2f * 24f));
 
         var Arrived = new bool[Guardians.Length];
         var Moved = new bool[Guardians.Length];

@@ -357,9 +357,9 @@ namespace UnityEngine
             return m_Children.FirstOrDefault(Child => Child.gameObject.name == Name);
         }
 
-        public Vector3 TransformVector(Vector3 Vector)
+        public Vector3 TransformPoint(Vector3 Point)
         {
-            return rotation * Vector;
+            return position + rotation * Point;
         }
 
         public Vector3 InverseTransformDirection(Vector3 Direction)

@@ -69,7 +69,7 @@ public class GuardianController : MonoBehaviour
         if (m_OwningMap == null || m_Spawned || gameObject.activeSelf || Setup == null) return false;
 
         m_Spawned = true;
-        transform.position = m_OwningMap.transform.TransformVector(RelativePositionOnMap);
+        transform.position = m_OwningMap.transform.TransformPoint(RelativePositionOnMap);
         transform.localEulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
         gameObject.SetActive(true);
         m_IACoroutine = StartCoroutine(IA_Coroutine());
