@@ -147,8 +147,7 @@ public class GuardianTests
         Assert.Equal(1f, Spot.YawAngle);
         Assert.Equal(1f, Spot.PitchAngle);
 
-        // 21.8 degrees to the right of a median of 0; 29.1 degrees down, over a median of -45
-        Spot.YawAngle = 0f;
+        // From there, 21.8 degrees to the right of a median of 0; 29.1 degrees down, over a median of -45
         Assert.True(Spot.LookAt(Eye + new Vector3(2f, -3f, 5f)));
         Assert.Equal(21.8f / 60f, Spot.YawAngle, 1e-3f);
         Assert.Equal((45f - 29.12f) / 45f, Spot.PitchAngle, 1e-3f);

@@ -118,7 +118,7 @@ public class SpotController : MonoBehaviour
         displacement.y = myPosition.y;
         displacement -= myPosition;
         float displacementDistance = displacement.magnitude;
-        displacement = YawAxis.InverseTransformDirection(displacement.normalized).normalized;
+        displacement = YawAxis.parent.InverseTransformDirection(displacement.normalized).normalized;
         float pitchAngle = Mathf.Atan2(heightDifference, displacementDistance) * Mathf.Rad2Deg;
         if (pitchAngle < MinimumPitchAngle)
         {
