@@ -147,9 +147,12 @@ public class GuardianTests
         Assert.Equal(1f, Spot.YawAngle);
         Assert.Equal(1f, Spot.PitchAngle);
 
-        // From there, 21.8 degrees to the right of a median of 0; 29.1 degrees down, over a median of -45
-        Assert.True(Spot.LookAt(Eye + new Vector3(2f, -3f, 5f)));
+        // From there, 21.8 degrees to the right of a median of 0; 29.1 degrees down, over a median of -45:
+        // the pitch axis points at it
+        Vector3 Target = Eye + new Vector3(2f, -3f, 5f);
+        Assert.True(Spot.LookAt(Target));
         Assert.Equal(21.8f / 60f, Spot.YawAngle, 1e-3f);
         Assert.Equal((45f - 29.12f) / 45f, Spot.PitchAngle, 1e-3f);
+        Assert.True((Spot.PitchAxis.forward - (Target - Eye).normalized).magnitude < 1e-3f);
     }
 }

@@ -104,7 +104,7 @@ public class SpotController : MonoBehaviour
             if (value != m_PitchAngle)
             {
                 m_PitchAngle = value;
-                PitchAxis.localEulerAngles = new Vector3(0f, m_PitchAngle >= 0f ? Mathf.Lerp(MedianPitchAngle, MaximumPitchAngle, m_PitchAngle) : Mathf.Lerp(MinimumPitchAngle, MedianPitchAngle, 1f + m_PitchAngle), 0f);
+                PitchAxis.localEulerAngles = new Vector3(-(m_PitchAngle >= 0f ? Mathf.Lerp(MedianPitchAngle, MaximumPitchAngle, m_PitchAngle) : Mathf.Lerp(MinimumPitchAngle, MedianPitchAngle, 1f + m_PitchAngle)), 0f, 0f);
             }
         }
     }
