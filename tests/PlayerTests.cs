@@ -43,6 +43,8 @@ public class PlayerTests
         ProgJetController Jet = Play.Jet;
         CellPosition Start = Play.JetCell;
         Orientation Heading = Play.JetHeading;
+        var Exited = new List<CellPosition>();
+        Jet.OnCellExiting += (iz, ix) => Exited.Add(new CellPosition(iz, ix));
 
         // Left then right before the next cell: no turn
         Input.FeedButtonUp("ProgJet - Turn Left");
@@ -60,6 +62,7 @@ public class PlayerTests
 
         // The straight trail in the first cell left, with its starting point; the turning one in the second
         Assert.Equal(new[] { Start, Second }, Jet.LightWallPositions);
+        Assert.Equal(new[] { Start, Second }, Exited);
         Transform[] Walls = Jet.LightWallNodes.ToArray();
         Assert.NotNull(Walls[0].Find("Straight"));
         Assert.True(Walls[0].Find("Starting Point").gameObject.activeSelf);

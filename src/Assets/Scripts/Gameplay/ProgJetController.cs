@@ -175,7 +175,7 @@ public class ProgJetController : MonoBehaviour
             m_LightWallPositions.Add(new CellPosition(m_CellIndexZ, m_CellIndexX));
             if (OnCellExiting != null)
             {
-                OnCellExiting(cellDestinationZ, cellDestinationX);
+                OnCellExiting(m_CellIndexZ, m_CellIndexX);
             }
             m_CellIndexZ = cellDestinationZ;
             m_CellIndexX = cellDestinationX;
