@@ -138,6 +138,7 @@ public static class MainScene
         Spot.MaximumLightIntensity = 2f;
         Spot.SpotMesh = Add<MeshRenderer>("Spot Cone", Spot.PitchAxis);
         Spot.SpotMesh.sharedMaterial = new Material();
+        Spot.SpotMesh.sharedMaterial.SetColor(Shader.PropertyToID("_TintColor"), Color.white);
         Spot.MinimumSpotMeshTintAlpha = 0.1f;
         Spot.MaximumSpotMeshTintAlpha = 0.4f;
         Spot.SpotMeshAnimationSpeed = new Vector2(0.1f, 0.3f);

@@ -154,5 +154,10 @@ public class GuardianTests
         Assert.Equal(21.8f / 60f, Spot.YawAngle, 1e-3f);
         Assert.Equal((45f - 29.12f) / 45f, Spot.PitchAngle, 1e-3f);
         Assert.True((Spot.PitchAxis.forward - (Target - Eye).normalized).magnitude < 1e-3f);
+
+        // The cone's tint alpha follows the light's intensity
+        Spot.LightIntensity = 0.5f;
+        Play.Frames(1);
+        Assert.Equal(0.25f, Spot.SpotMesh.materials[0].GetColor(Shader.PropertyToID("_TintColor")).a, 1e-5f);
     }
 }

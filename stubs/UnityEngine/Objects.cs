@@ -427,7 +427,13 @@ namespace UnityEngine
     {
     }
 
-    // A blank material: its main texture slot holds no texture.
+    // Colours are vector properties.
+    public enum MaterialPropertyType
+    {
+        Vector,
+    }
+
+    // A blank material: no texture; its properties are the colours set on it.
     public class Material : Object
     {
         private readonly Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
@@ -444,9 +450,9 @@ namespace UnityEngine
 
         public Vector2 mainTextureOffset { get; set; }
 
-        public string[] GetTexturePropertyNames()
+        public string[] GetPropertyNames(MaterialPropertyType Type)
         {
-            return new[] { "_MainTex" };
+            return m_Colors.Keys.Select(NameID => Shader.s_PropertyNames[NameID]).ToArray();
         }
 
         public Color GetColor(int NameID)
@@ -463,7 +469,7 @@ namespace UnityEngine
 
     public static class Shader
     {
-        private static readonly List<string> s_PropertyNames = new List<string>();
+        internal static readonly List<string> s_PropertyNames = new List<string>();
 
         public static int PropertyToID(string Name)
         {

@@ -164,7 +164,7 @@ public class SpotController : MonoBehaviour
         SpotMesh.materials = new Material[] { AnimatedMaterial };
         bool HasTintColor = false;
         int TintColorId = 0;
-        foreach (string PropertyName in AnimatedMaterial.GetTexturePropertyNames())
+        foreach (string PropertyName in AnimatedMaterial.GetPropertyNames(MaterialPropertyType.Vector))
         {
             if (PropertyName.IndexOf("Color", System.StringComparison.OrdinalIgnoreCase) >= 0)
             {
