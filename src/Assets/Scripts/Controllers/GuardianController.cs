@@ -172,8 +172,8 @@ public class GuardianController : MonoBehaviour
         IAState CurrentState = IAState.ScanningArea;
         Vector3 Wandering_TargetPosition = transform.position;
         Vector3 Investigating_TargetPosition = transform.position;
-        float[,] ScannningArea_YawTarget = new float[Spots.Length, 2];
-        float[,] ScannningArea_PitchTarget = new float[Spots.Length, 2];
+        float[,] ScanningArea_YawTarget = new float[Spots.Length, 2];
+        float[,] ScanningArea_PitchTarget = new float[Spots.Length, 2];
 
         while (true)
         {
@@ -200,11 +200,11 @@ public class GuardianController : MonoBehaviour
                             float MaximumTime = UnityEngine.Random.Range(1.5f, 2.5f);
                             for (int Index = 0; Index < Spots.Length; ++Index)
                             {
-                                ScannningArea_YawTarget[Index, 0] = Spots[Index].YawAngle;
-                                ScannningArea_YawTarget[Index, 1] = UnityEngine.Random.Range(-1.0f, 1.0f);
+                                ScanningArea_YawTarget[Index, 0] = Spots[Index].YawAngle;
+                                ScanningArea_YawTarget[Index, 1] = UnityEngine.Random.Range(-1.0f, 1.0f);
 
-                                ScannningArea_PitchTarget[Index, 0] = Spots[Index].PitchAngle;
-                                ScannningArea_PitchTarget[Index, 1] = UnityEngine.Random.Range(-1.0f, 0.0f);
+                                ScanningArea_PitchTarget[Index, 0] = Spots[Index].PitchAngle;
+                                ScanningArea_PitchTarget[Index, 1] = UnityEngine.Random.Range(-1.0f, 0.0f);
                             }
                             while (CurrentState == StartState && AccumulatedTime < MaximumTime)
                             {
@@ -214,8 +214,8 @@ public class GuardianController : MonoBehaviour
                                 float t = Mathf.InverseLerp(0.0f, MaximumTime, AccumulatedTime);
                                 for (int Index = 0; Index < Spots.Length; ++Index)
                                 {
-                                    Spots[Index].YawAngle = Mathf.Lerp(ScannningArea_YawTarget[Index, 0], ScannningArea_YawTarget[Index, 1], t);
-                                    Spots[Index].PitchAngle = Mathf.Lerp(ScannningArea_PitchTarget[Index, 0], ScannningArea_PitchTarget[Index, 1], t);
+                                    Spots[Index].YawAngle = Mathf.Lerp(ScanningArea_YawTarget[Index, 0], ScanningArea_YawTarget[Index, 1], t);
+                                    Spots[Index].PitchAngle = Mathf.Lerp(ScanningArea_PitchTarget[Index, 0], ScanningArea_PitchTarget[Index, 1], t);
                                 }
                             }
 
