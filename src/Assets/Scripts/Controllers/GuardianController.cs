@@ -70,7 +70,7 @@ public class GuardianController : MonoBehaviour
 
         m_Spawned = true;
         transform.position = m_OwningMap.transform.TransformPoint(RelativePositionOnMap);
-        transform.localEulerAngles = new Vector3(0.0f, 0.0f, 0.0f);
+        transform.localEulerAngles = Vector3.zero;
         gameObject.SetActive(true);
         m_IACoroutine = StartCoroutine(IA_Coroutine());
         return true;
