@@ -320,7 +320,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return m_Parent == null ? localPosition : m_Parent.position + m_Parent.rotation * localPosition; }
+            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
             set { localPosition = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * (value - m_Parent.position); }
         }
 
